@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Torritix.FeatureEnhancementPack.TouchPanel.Views.Flyouts {
+	/// <summary>
+	/// Interaction logic for ShutdownFlyout.xaml
+	/// </summary>
+	public partial class ShutdownFlyout : FlyoutView {
+		public ShutdownFlyout() {
+			this.InitializeComponent();
+		}
+
+		/// <summary>
+		/// Each button's Tag holds its bound item; a Tag of another type passes null. DataContext
+		/// must be a MainViewModel, or the cast throws.
+		/// </summary>
+		private void OnShutdown( object sender, RoutedEventArgs e ) {
+			var item = sender as Button;
+			if ( item != null ) ((ViewModels.MainViewModel)this.DataContext).ExecutePowerCommand( item.Tag as Common.Framework.Domain.SelectionItem<PelviNix.PowerCommandOption> );
+		}
+	}
+}
