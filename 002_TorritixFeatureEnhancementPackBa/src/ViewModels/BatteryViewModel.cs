@@ -8,6 +8,7 @@ using Torritix.FeatureEnhancementPack.BatteryInformation.Views;
 using Torritix.FeatureEnhancementPack.Common.Framework;
 using Torritix.FeatureEnhancementPack.Common.Framework.ViewModels;
 using Torritix.FeatureEnhancementPack.Common.Framework.Commands;
+using Torritix.FeatureEnhancementPack.Common.Framework.Domain;
 using TorritixPowerExtLib;
 
 namespace Torritix.FeatureEnhancementPack.BatteryInformation.ViewModels

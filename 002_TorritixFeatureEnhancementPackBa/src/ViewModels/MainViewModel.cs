@@ -1,9 +1,5 @@
-using Torritix.FeatureEnhancementPack.BatteryInformation.Localization;
-using Torritix.FeatureEnhancementPack.BatteryInformation.Resources;
 using Torritix.FeatureEnhancementPack.Common.Framework.Commands;
-using Torritix.FeatureEnhancementPack.Common.Framework.Helpers;
 using TorritixPowerExtLib;
-using LocalizedWPFAttached;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -20,6 +16,28 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation.ViewModels
     internal class MainViewModel : Common.Framework.ViewModels.ViewModel
     {
         #region Constructors
+
+        /// <summary>
+        /// Connects to the provider and its events, sets up the charge polling and starts the first load.
+        /// </summary>
+        public MainViewModel()
+        {
+            _powerlock = new Object();
+            _batterylock = new Object();
+
+            _provider = new BatteryInfoProvider();
+            _provider.OnBatteryAdded += Provider_OnBatteryAdded;
+            _provider.OnBatteryRemoved += Provider_OnBatteryRemoved;
+            _provider.OnBatteryHealthStateChanged += Provider_OnBatteryHealthStateChanged;
+
+            _powerRefresh = new DispatcherTimer();
+            _powerRefresh.Interval = TimeSpan.FromMilliseconds(1024);
+            _powerRefresh.Tick += UpdateSystemPowerState;
+
+            App.OnShutdown += OnApplicationShutdown;
+
+            RefreshBatteryInformation();
+        }
 
         #endregion Constructors
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Torritix.FeatureEnhancementPack.Common.Framework.Animation;
 using System.Windows.Media.Animation;
 
 using System.Windows.Media.Animation;

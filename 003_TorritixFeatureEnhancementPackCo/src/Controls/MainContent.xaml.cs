@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Torritix.FeatureEnhancementPack.Common.Framework.Animation;
 using Torritix.FeatureEnhancementPack.Common.Framework.Utility;
 using System.Windows.Media.Animation;
 using Torritix.FeatureEnhancementPack.Common.Framework.Utility.TransitionPresenter;
@@ -86,14 +85,14 @@ namespace Torritix.FeatureEnhancementPack.Common.Framework.Controls
         /// <summary>
         /// Toggle ui between standard & advanced view
         /// </summary>
-        /// <param name="isAdvanced">Indicating advanced if true and standard if false</param>
-        /// <param name="key">
+        /// <param name="enableAdvanced">Indicating advanced if true and standard if false</param>
+        /// <param name="pageKeyPrefix">
         /// Key point to different navigation set while ui toggles
         /// </param>
-        public void ToggleAdvanced(bool isAdvanced, string key)
+        public void ToggleAdvanced(bool enableAdvanced, string pageKeyPrefix)
         {
             // Uses the default of no light transition.
-            ToggleAdvanced(isAdvanced, key, false);
+            ToggleAdvanced(enableAdvanced, pageKeyPrefix, false);
         }
 
         public void ToggleAdvanced(bool isAdvanced, string key, bool lightTransition)
