@@ -1,6 +1,5 @@
 using Torritix.FeatureEnhancementPack.Common.Framework.Controls;
 using Torritix.FeatureEnhancementPack.Common.Framework.Domain;
-using Torritix.FeatureEnhancementPack.SmartSettings.Resources.Localization;
 using Torritix.FeatureEnhancementPack.SmartSettings.ViewModels;
 using Torritix.FeatureEnhancementPack.SmartSettings.Views;
 

@@ -10,12 +10,9 @@ using Microsoft.VisualBasic;
 using BelsaZa;
 
 using Torritix.FeatureEnhancementPack.Common.Framework.Utility;
-using Torritix.FeatureEnhancementPack.Common.Framework.Utility.Language;
-using Torritix.FeatureEnhancementPack.Common.Framework.Utility.Logging;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using Torritix.FeatureEnhancementPack.Common.Framework.Domain;
-using Torritix.FeatureEnhancementPack.SmartSettings.Resources;
 #endregion
 
 namespace Torritix.FeatureEnhancementPack.SmartSettings.ViewModels
