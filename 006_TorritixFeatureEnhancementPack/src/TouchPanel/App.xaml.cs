@@ -1,7 +1,6 @@
 using Torritix.FeatureEnhancementPack.Common;
 using Torritix.FeatureEnhancementPack.Common.Framework.Controls;
 using Torritix.FeatureEnhancementPack.TouchPanel.Domain;
-using Torritix.FeatureEnhancementPack.TouchPanel.Models;
 using Torritix.FeatureEnhancementPack.TouchPanel.Views;
 using PelviNix;
 using IWshRuntimeLibrary;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
-using Torritix.FeatureEnhancementPack.Common.Framework.Application;
 using Torritix.FeatureEnhancementPack.Common.Framework.Commands;
 using Torritix.FeatureEnhancementPack.Common.Framework.Domain;
 using Torritix.FeatureEnhancementPack.Common.Framework.ViewModels;

@@ -132,7 +132,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.Views
     public void Collapse() {
       var sb = (Storyboard)FindResource("Collapse");
       // The fade-in of the expand button is delayed until any open flyout has finished closing.
-      sb.BeginTime = ExpandedView.CollapseOpenFlyout();
+      sb.BeginTime = ExpandedView.CollapseOpenFlyout(null);
       BeginStoryboard(sb);
       ExpandedView.IsExpanded = false;
       MenuDock.Visibility = Visibility.Collapsed;
