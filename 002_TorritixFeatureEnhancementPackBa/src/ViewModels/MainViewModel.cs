@@ -36,6 +36,11 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation.ViewModels
 
             App.OnShutdown += OnApplicationShutdown;
 
+            lock (_batterylock)
+            {
+                _batteryTicks = Environment.TickCount;
+            }
+
             RefreshBatteryInformation();
         }
 
