@@ -161,11 +161,11 @@ namespace Torritix.FeatureEnhancementPack.BacklightSettings
                 call();
                 return true;
             }
-            catch (COMException ex)
+            catch (Exception ex) when (ex is COMException || ex is UnauthorizedAccessException)
             {
-                string text = ex.ErrorCode == E_ACCESSDENIED ? Properties.Resources.ErrorComInsufficientPrivileges
-                    : ex.ErrorCode == REGDB_E_CLASSNOTREG ? Properties.Resources.ErrorFeatureNotSupported
-                    : string.Format(errorFormat, "0x" + ex.ErrorCode.ToString("X8"));
+                string text = ex.HResult == E_ACCESSDENIED ? Properties.Resources.ErrorComInsufficientPrivileges
+                    : ex.HResult == REGDB_E_CLASSNOTREG ? Properties.Resources.ErrorFeatureNotSupported
+                    : string.Format(errorFormat, "0x" + ex.HResult.ToString("X8"));
                 if (outerFormat != null)
                 {
                     text = string.Format(outerFormat, text);

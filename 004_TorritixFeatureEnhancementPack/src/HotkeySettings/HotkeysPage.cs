@@ -75,9 +75,9 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
                     }
                 }
             }
-            catch (COMException ex)
+            catch (Exception ex) when (ex is COMException || ex is UnauthorizedAccessException)
             {
-                ShowError(ex.ErrorCode == E_ACCESSDENIED ? Resources.ErrorComInsufficientPrivileges : Resources.ErrorComHotkeyDataAccess, ex);
+                ShowError(ex.HResult == E_ACCESSDENIED ? Resources.ErrorComInsufficientPrivileges : Resources.ErrorComHotkeyDataAccess, ex);
             }
         }
 
@@ -117,9 +117,9 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
             return Resources.ResourceManager.GetString(action.ToString(), Resources.Culture);
         }
 
-        private void ShowError(string format, COMException ex)
+        private void ShowError(string format, Exception ex)
         {
-            string text = string.Format(format, ex.ErrorCode);
+            string text = string.Format(format, ex.HResult);
             TryWriteLogText(text, ex);
             ShowWindowAlertText(text);
         }
