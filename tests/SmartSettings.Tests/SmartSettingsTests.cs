@@ -53,6 +53,8 @@ namespace SmartSettings.Tests
             var viewModel = new MainViewModel().FrontPageViewModel;
             var changed = new List<string>();
             viewModel.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            var working = new List<bool>();
+            viewModel.SetWorking = w => working.Add(w);
             Action<bool> set = on =>
             {
                 if (mode == "AirplaneMode") viewModel.IsAirplaneModeOn = on; else viewModel.IsOutdoorsModeOn = on;
@@ -68,6 +70,7 @@ namespace SmartSettings.Tests
             set(false);
             Assert.Equal(false, Late.Mode(mode).ModeSetting.DesiredValue);
             Assert.False(viewModel.IsSmartSettingsOn);
+            Assert.Equal(new[] { true, false, true, false }, working);
         }
 
         [Fact]
@@ -109,7 +112,8 @@ namespace SmartSettings.Tests
         {
             ModeInfo mode = Late.Mode("VideoMode");
             mode.TurnOff();
-            var viewModel = new EditModeSettingsViewModel(mode, (key, ex, location) => { throw ex; }, isModeOn);
+            var working = new List<bool>();
+            var viewModel = new EditModeSettingsViewModel(mode, (key, ex, location) => { throw ex; }, w => working.Add(w), isModeOn);
             var back = Late.Record(viewModel, "TransitionBack");
 
             viewModel.Settings[0].DesiredValue = true;
@@ -118,6 +122,7 @@ namespace SmartSettings.Tests
             Assert.Equal(Late.Code("VideoMode"), ((dynamic)back[0].Item2).Data);
             Assert.Equal(isModeOn, Late.Mode("VideoMode").ModeSetting.DesiredValue);
             Assert.Equal(true, Late.Mode("VideoMode").Settings[0].DesiredValue);
+            Assert.Equal(new[] { true, false }, working);
         }
     }
 }

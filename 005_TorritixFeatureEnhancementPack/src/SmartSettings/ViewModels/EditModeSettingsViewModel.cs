@@ -11,11 +11,13 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings.ViewModels
     {
         private readonly ModeInfo _mode;
         private readonly Action<string, Exception, string> _sendErrorMessage;
+        private readonly Action<bool> _setWorking;
 
-        public EditModeSettingsViewModel(ModeInfo mode, Action<string, Exception, string> sendErrorMessage, bool isModeOn)
+        public EditModeSettingsViewModel(ModeInfo mode, Action<string, Exception, string> sendErrorMessage, Action<bool> setWorking, bool isModeOn)
         {
             _mode = mode;
             _sendErrorMessage = sendErrorMessage;
+            _setWorking = setWorking;
             IsModeOn = isModeOn;
         }
 
@@ -36,6 +38,7 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings.ViewModels
         /// </summary>
         protected override void Back()
         {
+            _setWorking(true);
             try
             {
                 if (IsModeOn) _mode.TurnOn();
@@ -43,6 +46,10 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings.ViewModels
             catch (Exception ex)
             {
                 _sendErrorMessage("localSmartSettingError", ex, "EMSVM-1");
+            }
+            finally
+            {
+                _setWorking(false);
             }
 
             base.Back();

@@ -34,6 +34,11 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings.ViewModels
         /// </summary>
         public bool SyncOperation { get; set; }
 
+        /// <summary>
+        /// Set by the main view: marks the application as working while a mode switches.
+        /// </summary>
+        public Action<bool> SetWorking { get; set; }
+
         public FrontPageViewModel()
         {
             _provider = new SmartSettingsProvider();
@@ -150,17 +155,25 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings.ViewModels
         {
             if (mode == null || SyncOperation) return value;
 
+            SetWorking(true);
             try
             {
-                if (value) mode.TurnOn(); else mode.TurnOff();
-            }
-            catch (Exception ex)
-            {
-                SendErrorMessage("localSmartSettingError", ex, "FPVM-2");
-            }
+                try
+                {
+                    if (value) mode.TurnOn(); else mode.TurnOff();
+                }
+                catch (Exception ex)
+                {
+                    SendErrorMessage("localSmartSettingError", ex, "FPVM-2");
+                }
 
-            mode.ModeSetting.Reload();
-            return (bool)mode.ModeSetting.DesiredValue;
+                mode.ModeSetting.Reload();
+                return (bool)mode.ModeSetting.DesiredValue;
+            }
+            finally
+            {
+                SetWorking(false);
+            }
         }
 
         private void OnShowEditSettings(SettingTypeCodes modeType)

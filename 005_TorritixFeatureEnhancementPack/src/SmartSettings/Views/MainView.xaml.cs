@@ -235,6 +235,7 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings.Views
 
             // Set the DataContext 
             _frontPageView.DataContext = _mainViewModel.FrontPageViewModel;
+            _mainViewModel.FrontPageViewModel.SetWorking = working => App.Instance.IsWorking = working;
 
             // Set-up notify icon from model values
             UpdateNotifyIcon();
@@ -555,7 +556,7 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings.Views
             }
 
             ModeInfo modesettings = provider.GetMode(modetype);
-            EditModeSettingsViewModel viewModel = new EditModeSettingsViewModel( modesettings, _mainViewModel.FrontPageViewModel.SendErrorMessage, isModeOn );
+            EditModeSettingsViewModel viewModel = new EditModeSettingsViewModel( modesettings, _mainViewModel.FrontPageViewModel.SendErrorMessage, _mainViewModel.FrontPageViewModel.SetWorking, isModeOn );
 
             // A new view model is built for each edit, and this subscription links it back to this
             // view.
