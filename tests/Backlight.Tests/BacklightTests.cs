@@ -45,6 +45,10 @@ namespace Backlight.Tests
             Assert.False(reg.RegKeyExists(@"HKCR\CLSID\" + CplGuid));
             Assert.False(reg.RegKeyExists(@"HKLM\SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\ControlPanel\NameSpace\" + CplGuid));
             Assert.Equal("missing", reg.GetRegValue(Marker + exeName, "missing"));
+            // UnregisterAssembly, the next step, throws under Mono; the failure is logged.
+            string logDir = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE").Substring("local:".Length);
+            Assert.Contains("trying to uninstall the component", string.Join("\n", Array.ConvertAll(
+                Directory.GetFiles(logDir, "*", SearchOption.AllDirectories), File.ReadAllText)));
         }
 
         [Fact]
@@ -173,6 +177,13 @@ namespace Backlight.Tests
         public void UnknownHiveIsRefused()
         {
             Assert.Throws<ArgumentException>(() => reg.GetRegValue(@"HKXX\Software\Val"));
+        }
+
+        [Fact]
+        public void MissingKeysAndValues()
+        {
+            reg.DeleteRegValue(@"HKCU\TorritixTestMissingVal");
+            Assert.Throws<SystemException>(() => reg.GetRegValueType(@"HKCU\Software\TorritixTest\Missing\Val"));
         }
     }
 

@@ -135,6 +135,8 @@ namespace Hotkey.Tests
             reg.DeleteRegValue(@"HKLM\Software\TorritixTest\Missing\Val");
             reg.DeleteRegKey(@"HKLM\Software\TorritixTest\Missing");
             Assert.Throws<SystemException>(() => reg.GetRegSubKeys(@"HKLM\Software\TorritixTest\Missing"));
+            Assert.Throws<SystemException>(() => reg.GetRegValueType(@"HKLM\Software\TorritixTest\Missing\Val"));
+            reg.DeleteRegValue(@"HKLM\TorritixTestMissingVal");
         }
 
         [Theory]

@@ -152,7 +152,7 @@ namespace Torritix.FeatureEnhancementPack.BacklightSettings
 
             if (element == null)
             {
-                String.Format("Unable to find {0} matching value {1}", condition.Property, condition.Value);
+                Trace.TraceWarning(String.Format("Unable to find {0} matching value {1}", condition.Property, condition.Value));
             }
 
             return element;
@@ -234,7 +234,7 @@ namespace Torritix.FeatureEnhancementPack.BacklightSettings
 
             try
             {
-                // Removal errors are swallowed, and the finally still deletes the install marker.
+                // Removal errors are logged, and the finally still deletes the install marker.
                 try
                 {
                     CtrlPanel.RemoveEntry("{51E14A58-E519-46A1-BB91-0FDD3E8AD212}");
@@ -244,7 +244,10 @@ namespace Torritix.FeatureEnhancementPack.BacklightSettings
 
                     TryWriteLogText(Properties.Resources.LogMsgUninstallSuccess, EventLogEntryType.Information);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    TryWriteLogText(Properties.Resources.LogMsgErrorUninstallFailed, ex, EventLogEntryType.Error);
+                }
             }
             finally
             {

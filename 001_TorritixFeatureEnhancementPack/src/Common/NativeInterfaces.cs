@@ -209,7 +209,9 @@ namespace Torritix.FeatureEnhancementPack.Common
         public IntPtr lParam;
         public PropSheetCallback pfnCallback;
         public int pcRefParent;
+        [MarshalAs(UnmanagedType.LPWStr)]
         public string pszHeaderTitle;
+        [MarshalAs(UnmanagedType.LPWStr)]
         public string pszHeaderSubTitle;
     }
 

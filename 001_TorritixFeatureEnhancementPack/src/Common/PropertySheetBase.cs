@@ -461,7 +461,7 @@ namespace Torritix.FeatureEnhancementPack.Common
             // header. The face name is therefore copied right behind the struct in the same block.
             dlg.style = DS.SETFONT;
             
-            Byte[] arrFontFaceName = Encoding.Unicode.GetBytes("MS Shell Dlg");
+            Byte[] arrFontFaceName = Encoding.Unicode.GetBytes("MS Shell Dlg\0");
             dlg.fontPointSize = 8;
 
             int sizeDlg = Marshal.SizeOf(typeof(DLGTEMPLATE));
@@ -792,12 +792,13 @@ namespace Torritix.FeatureEnhancementPack.Common
                     break;
                 }
                 ResourceManager language = new ResourceManager(type.Namespace + ".Properties.Resources", type.Assembly);
-                // A resource title overrides a literal title here too. Registration fails when
-                // neither yields a non-empty string.
+                // A resource title that is found overrides a literal title here too. Registration
+                // fails when neither yields a non-empty string.
                 foreach (object attObj in memberInfo.GetCustomAttributes(typeof(PropertySheetTitleResourceAttribute), true))
                 {
                     PropertySheetTitleResourceAttribute att = (PropertySheetTitleResourceAttribute)attObj;
-                    shellheadled = language.GetString(att.Name);
+                    try { shellheadled = language.GetString(att.Name) ?? shellheadled; }
+                    catch (MissingManifestResourceException) { }
                     break;
                 }
                 if (string.IsNullOrEmpty(shellheadled))
@@ -832,6 +833,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 myEventLog.WriteEntry(
                   "Installation of " + sEventLogSource + " succeeded",
                   EventLogEntryType.Information);
+                myEventLog.Dispose();
             }
             catch (Exception ex)
             {
@@ -842,6 +844,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 if (myEventLog != null)
                 {
                     myEventLog.WriteEntry(message, EventLogEntryType.Error);
+                    myEventLog.Dispose();
                 }
                 // Any failure is rethrown, wrapping the original, so COM registration as a whole
                 // fails.
@@ -911,6 +914,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 if (myEventLog != null)
                 {
                     myEventLog.WriteEntry(message, EventLogEntryType.Error);
+                    myEventLog.Dispose();
                 }
                 throw new Exception(message, ex);
             }
@@ -927,6 +931,15 @@ namespace Torritix.FeatureEnhancementPack.Common
                 {
                     components.Dispose();
                 }
+                if (_log != null)
+                {
+                    _log.Dispose();
+                }
+            }
+            if (_dlgTemplate != IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(_dlgTemplate);
+                _dlgTemplate = IntPtr.Zero;
             }
 
             base.Dispose(disposing);
@@ -934,6 +947,7 @@ namespace Torritix.FeatureEnhancementPack.Common
 
         protected virtual void Dispose()
         {
+            base.Dispose();
         }
 
         private void InitializeComponent()

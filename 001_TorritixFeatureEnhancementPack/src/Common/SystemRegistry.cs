@@ -94,7 +94,7 @@ namespace Torritix.FeatureEnhancementPack.Common
             RegistryLocation location = ParseRegPath(keyPath, false);
             using (RegistryKey root = GetRootKey(location.hive))
             {
-                root.CreateSubKey(location.key);
+                using (root.CreateSubKey(location.key)) { }
             }
         }
         /// <summary>
@@ -126,7 +126,7 @@ namespace Torritix.FeatureEnhancementPack.Common
             {
                 if (location.key == null)
                 {
-                    root.DeleteValue(location.value);
+                    root.DeleteValue(location.value, false);
                 }
                 else
                 {
@@ -154,7 +154,7 @@ namespace Torritix.FeatureEnhancementPack.Common
             {
                 if (location.key == null)
                 { return new List<string>(root.GetSubKeyNames()); }
-                using (RegistryKey n = root.OpenSubKey(location.key, true))
+                using (RegistryKey n = root.OpenSubKey(location.key, false))
                 {
                     // A missing key throws here instead of returning an empty list, so an empty
                     // list always means an existing key with no subkeys.
@@ -173,7 +173,7 @@ namespace Torritix.FeatureEnhancementPack.Common
             {
                 if (location.key == null)
                 { return new List<string>(root.GetValueNames()); }
-                using (RegistryKey n = root.OpenSubKey(location.key, true))
+                using (RegistryKey n = root.OpenSubKey(location.key, false))
                 {
                     // A missing key throws instead of returning an empty list, so callers can tell
                     // a missing key from one with no values.
@@ -193,7 +193,8 @@ namespace Torritix.FeatureEnhancementPack.Common
             {
                 if (location.key == null)
                 {  return root.GetValueKind(location.value); }
-                    RegistryKey regKey = root.OpenSubKey(location.key, true);
+                    RegistryKey regKey = root.OpenSubKey(location.key, false);
+                    if (regKey == null) { throw new System.SystemException("Registry Key Path Invalid"); }
                     // GetValueKind is called before the finally, so the key is disposed even when
                     // the lookup throws.
                     try { return regKey.GetValueKind(location.value); }
@@ -315,12 +316,12 @@ namespace Torritix.FeatureEnhancementPack.Common
             return location;
         }
         /// <summary>
-        /// Matching is case-insensitive through ToUpper, and both full and short hive names map to
+        /// Matching is case-insensitive through ToUpperInvariant, and both full and short hive names map to
         /// the same full root name.
         /// </summary>
         private void TranslateHive(String name, ref RegistryLocation loc)
         {
-            switch (name.ToUpper())
+            switch (name.ToUpperInvariant())
             {
                 case "HKEY_LOCAL_MACHINE":
                 case "HKLM":

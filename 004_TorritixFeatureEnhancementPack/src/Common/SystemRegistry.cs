@@ -63,7 +63,7 @@ namespace Torritix.FeatureEnhancementPack.Common
 
             using (Microsoft.Win32.RegistryKey rwRootKey = GetRootKey(regLoc.hive))
             {
-                rwRootKey.CreateSubKey(regLoc.key);
+                using (rwRootKey.CreateSubKey(regLoc.key)) { }
             }
         }
 
@@ -92,7 +92,7 @@ namespace Torritix.FeatureEnhancementPack.Common
             {
                 if (regLoc.key == null)
                 {
-                    rwRootKey.DeleteValue(regLoc.value);
+                    rwRootKey.DeleteValue(regLoc.value, false);
                 }
                 else
                 {
@@ -171,9 +171,11 @@ namespace Torritix.FeatureEnhancementPack.Common
                     return roRootKey.GetValueKind(regLoc.value);
                 }
 
-                using (Microsoft.Win32.RegistryKey rwKey = roRootKey.OpenSubKey(regLoc.key, true))
+                using (Microsoft.Win32.RegistryKey roKey = roRootKey.OpenSubKey(regLoc.key, false))
                 {
-                    return rwKey.GetValueKind(regLoc.value);
+                    if (roKey == null)
+                        throw new System.SystemException("Registry Key Path Invalid");
+                    return roKey.GetValueKind(regLoc.value);
                 }
             }
         }
@@ -294,7 +296,7 @@ namespace Torritix.FeatureEnhancementPack.Common
             // Both the full hive names and their common abbreviations are accepted. loc.root
             // always holds the full name, because Registry.GetValue/SetValue need it as the path
             // prefix.
-            switch (name.ToUpper())
+            switch (name.ToUpperInvariant())
             {
                 case "HKEY_LOCAL_MACHINE":
                 case "HKLM":

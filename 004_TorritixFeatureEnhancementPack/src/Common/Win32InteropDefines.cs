@@ -263,7 +263,9 @@ namespace Torritix.FeatureEnhancementPack.Common
         public PropSheetCallback pfnCallback;
         public Int32 pcRefParent;
 
+        [MarshalAs(UnmanagedType.LPWStr)]
         public string pszHeaderTitle;
+        [MarshalAs(UnmanagedType.LPWStr)]
         public string pszHeaderSubTitle;
     }
 
