@@ -35,6 +35,11 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
             // This uses the size stored by the last Loaded or SizeChanged, so a Hotkey set before
             // layout is measured against the default 30.
             double size = icon._size;
+            if (hotkey == null)
+            {
+                icon.textKey.Text = string.Empty;
+                return;
+            }
             icon.textKey.Text = hotkey.Key;
 
             if (hotkey is HotkeySpecial)
@@ -99,6 +104,7 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
                 HotkeySpecial hotkeySpecial = (HotkeySpecial)this.Hotkey;
                 switch (hotkeySpecial.Special)
                 {
+                    case KeySpecial.None:
                     case KeySpecial.ArrowDown:
                     case KeySpecial.ArrowRight:
                     case KeySpecial.ArrowLeft:
@@ -107,6 +113,11 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
                         fontSize = this._size / 2;
                         break;
                 }
+            }
+            else if (this.Hotkey != null && this.Hotkey.Key.StartsWith("F", StringComparison.OrdinalIgnoreCase) && (this.Hotkey.Key.Length >= 2))
+            {
+                // As in HotkeyChanged, names such as "F10" shrink to size / 3.5.
+                fontSize = this._size / 3.5;
             }
 
             // The border is 2 percent of the size but at least 1. At size 30 that is 0.6, so it
