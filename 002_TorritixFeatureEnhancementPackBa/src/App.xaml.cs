@@ -510,7 +510,7 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation
             {
                 sr.SetRegValue(path, value, Microsoft.Win32.RegistryValueKind.String);
             }
-            else if(typeof(T) == typeof(int) || typeof(T) == typeof(Double))
+            else if(typeof(T) == typeof(int))
             {
                 sr.SetRegValue(path, value, Microsoft.Win32.RegistryValueKind.DWord);
             }
@@ -555,7 +555,7 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation
                 key = appErrorType == AppErrorType.Error ? "localApplicationActionError" : "localFatalApplicationError";
 
                 TryWriteLog(key, error, appLocation);
-                ShowWindowAlertText(String.Format("{0} at {1}:\n {2}", error.GetType(), appLocation, error.Message));
+                ShowWindowAlertText(String.Format("{0} at {1}:\n {2}", error?.GetType(), appLocation, error?.Message));
                 return;
             }
 

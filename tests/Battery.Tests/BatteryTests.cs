@@ -62,6 +62,13 @@ namespace Battery.Tests
         }
 
         [Fact]
+        public void MissingKeysAndValues()
+        {
+            reg.DeleteRegValue(@"HKCU\TorritixTestMissingVal");
+            Assert.Throws<SystemException>(() => reg.GetRegValueType(@"HKCU\Software\TorritixTest\Missing\Val"));
+        }
+
+        [Fact]
         public void UnknownHiveIsRejected()
         {
             Assert.Throws<ArgumentException>(() => reg.GetRegValue(@"HKXX\Software\Value", null));

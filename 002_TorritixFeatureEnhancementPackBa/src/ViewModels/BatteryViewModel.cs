@@ -132,6 +132,11 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation.ViewModels
                             // Catch exceptions from WMI and invalid values from WMI
                             App.ProcessError(AppErrorType.Error, lifespanException, "GUI-BVM3",false);
                         }
+                        // An option that could not be read is left out.
+                        if (option == null)
+                        {
+                            continue;
+                        }
                         AvailableChargeModes.Add(option);
 
                         // Is this the Custom option

@@ -459,8 +459,7 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation.ViewModels
                 return;
             }
 
-            // With no batteries reported, the slots and ZeroBatteriesPresent keep their previous
-            // values.
+            // With no batteries reported, the slots are cleared and ZeroBatteriesPresent is set.
             if (_provider.BatteryCount > 0)
             {
                 dynamic info = null;
@@ -504,6 +503,11 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation.ViewModels
                     ZeroBatteriesPresent = batteries.All(battery => battery.Health == BatteryHealthState.NotSet);
                     Batteries = batteries;
                 }
+            }
+            else
+            {
+                ZeroBatteriesPresent = true;
+                Batteries = new List<BatteryViewModel>();
             }
         }
 
@@ -618,6 +622,12 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation.ViewModels
                     // Make sure there are no rogue threads
                     _powerRefresh.Stop();
                 }
+            }
+
+            // A pending battery refresh would otherwise restart the power timer after shutdown.
+            if (_batteryRefresh != null)
+            {
+                _batteryRefresh.Stop();
             }
 
             // Loosely couplied so make sure we can't end up in a stale state

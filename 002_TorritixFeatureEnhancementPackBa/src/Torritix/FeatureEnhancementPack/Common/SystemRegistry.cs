@@ -123,7 +123,7 @@ namespace Torritix.FeatureEnhancementPack.Common
             // and opens an existing one without error.
             using (RegistryKey hive = GetRootKey(loc.hive))
             {
-                hive.CreateSubKey(loc.key);
+                using (hive.CreateSubKey(loc.key)) { }
             }
         }
         /// <summary>
@@ -154,11 +154,11 @@ namespace Torritix.FeatureEnhancementPack.Common
 
             using (RegistryKey hive = this.GetRootKey(loc.hive))
             {
-                // A path with one segment after the hive sets no key; DeleteValue then throws if
-                // the value is absent, while the subkey branch returns quietly.
+                // A path with one segment after the hive sets no key; an absent value is then
+                // skipped, as in the subkey branch.
                 if (loc.key == null) // delete from root
                 {
-                    hive.DeleteValue(loc.value);
+                    hive.DeleteValue(loc.value, false);
                 }
                 else //delete from subkey/path
                 {
@@ -191,7 +191,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 }
                 else
                 {
-                    using (RegistryKey regKey = hive.OpenSubKey(loc.key, true))
+                    using (RegistryKey regKey = hive.OpenSubKey(loc.key, false))
                     {
                         // A key path that does not open is reported as SystemException rather than
                         // as an empty list.
@@ -221,7 +221,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 }
                 else
                 {
-                    using (RegistryKey regKey = hive.OpenSubKey(loc.key, true))
+                    using (RegistryKey regKey = hive.OpenSubKey(loc.key, false))
                     {
                         if (regKey == null)
                         {
@@ -249,8 +249,12 @@ namespace Torritix.FeatureEnhancementPack.Common
                     return hive.GetValueKind(loc.value);
                 }
 
-                using (RegistryKey regKey = hive.OpenSubKey(loc.key, true))
+                using (RegistryKey regKey = hive.OpenSubKey(loc.key, false))
                 {
+                    if (regKey == null)
+                    {
+                        throw new SystemException("Registry Key Path Invalid");
+                    }
                     return regKey.GetValueKind(loc.value);
                 }
             }
@@ -373,7 +377,7 @@ namespace Torritix.FeatureEnhancementPack.Common
         {
             // Matching ignores case and accepts both long and short hive names; root always holds
             // the long name used to build Registry.GetValue and SetValue paths.
-            switch (name.ToUpper())
+            switch (name.ToUpperInvariant())
             {
                 case "HKEY_LOCAL_MACHINE":
                 case "HKLM":
