@@ -54,6 +54,23 @@ namespace Framework.Tests
             item.IsSelected = true;
             Assert.Equal(new[] { "second" }, calls);
         }
+
+        class AllChanged : System.ComponentModel.INotifyPropertyChanged
+        {
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+            public int Value { get; set; }
+            public void Raise() { PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(null)); }
+        }
+
+        [Fact]
+        public void ANullPropertyNameRunsEveryHandler()
+        {
+            var source = new AllChanged();
+            int calls = 0;
+            new PropertyChangedHandler<AllChanged>(source).RegisterHandler(() => source.Value, s => calls++);
+            source.Raise();
+            Assert.Equal(1, calls);
+        }
     }
 
     public class DwmTests : IDisposable

@@ -90,6 +90,7 @@ public partial class ImageSequence : UserControl
 	public void Play()
 	{
 		currentIndex = startIndex;
+		iterations = 0;
 
 		updateImageTimer.Start();
 	}
@@ -233,8 +234,7 @@ public partial class ImageSequence : UserControl
 		// Check to see if the animation has reached the end
 		if (currentIndex == images.Length)
 		{
-			// StopAtEnd is honoured only on this forward wrap; the reverse wrap below never checks
-			// isWaitingForStop.
+			// StopAtEnd is honoured on this forward wrap and on the reverse wrap below.
 			currentIndex = 0;
 
 			// Check to see if the animation has been waiting for stop
@@ -250,6 +250,12 @@ public partial class ImageSequence : UserControl
 		if (currentIndex < 0)
 		{
 			currentIndex = images.Length - 1;
+
+			if (isWaitingForStop)
+			{
+				updateImageTimer.Stop();
+				isWaitingForStop = false;
+			}
 		}
 
 		// Load current image

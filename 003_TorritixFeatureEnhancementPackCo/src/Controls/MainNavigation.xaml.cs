@@ -110,7 +110,10 @@ namespace Torritix.FeatureEnhancementPack.Common.Framework.Controls
                 // because ChangeSelectionIndex needs an existing selection to measure from; a
                 // later selected button slides the bar from the earlier one.
                 if (currentSelection == null)
+                {
                     currentSelection = newButton;
+                    currentSelection.Tag = "Active";
+                }
                 else
                     ChangeSelectionIndex(newButton);
             }
@@ -147,6 +150,14 @@ namespace Torritix.FeatureEnhancementPack.Common.Framework.Controls
             // tracked X position and the Tag markers unchanged.
             if (button == currentSelection)
                 return;
+
+            // With no selection yet there is nothing to slide from, so the button is only marked.
+            if (currentSelection == null)
+            {
+                currentSelection = button;
+                currentSelection.Tag = "Active";
+                return;
+            }
 
             // Compute the difference in location of the red bar compared to the target button.
             Matrix m = ((currentSelection.TransformToVisual(button) as Transform).Value);

@@ -141,10 +141,9 @@ public class RangeSlider : Slider
 			foreach (string range in slider.Ranges)
 			{
 				// Every entry needs a colon; without one pos is -1 and Substring throws.
-				// double.Parse uses the current culture, so "0.5" depends on the decimal
-				// separator.
+				// The key is parsed with the invariant culture, so "0.5" reads the same everywhere.
 				int pos = range.IndexOf(":");
-				double key = double.Parse(range.Substring(0, pos));
+				double key = double.Parse(range.Substring(0, pos), System.Globalization.CultureInfo.InvariantCulture);
 				string value = range.Substring(pos+1);
 
 				// Add key value pair to list

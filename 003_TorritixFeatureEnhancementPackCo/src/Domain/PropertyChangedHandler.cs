@@ -42,7 +42,13 @@ public class PropertyChangedHandler<TSource> where TSource : INotifyPropertyChan
 
 	private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
 	{
-		// A null PropertyName makes ContainsKey throw.
+		// A null or empty PropertyName means that every property changed, so every handler runs.
+		if (string.IsNullOrEmpty(e.PropertyName))
+		{
+			foreach (Action<TSource> handler in new List<Action<TSource>>(_handlers.Values))
+				handler((TSource)sender);
+			return;
+		}
 		if (!_handlers.ContainsKey(e.PropertyName)) return;
 		// Throws InvalidCastException if the event source is not a TSource.
 		_handlers[e.PropertyName](((TSource)sender));

@@ -189,7 +189,7 @@ namespace Torritix.FeatureEnhancementPack.Common.Framework.Utility.DWMHelper
         public static extern int DwmSetDxFrameDuration(IntPtr hwnd, int cRefreshes);
 
         [DllImport(DwmApi)]
-        public static extern int DwmModifyPreviousDxFrameDuration(IntPtr hwnd, int cRefreshes, [MarshalAs(UnmanagedType.Bool)]out bool fRelative);
+        public static extern int DwmModifyPreviousDxFrameDuration(IntPtr hwnd, int cRefreshes, [MarshalAs(UnmanagedType.Bool)] bool fRelative);
         #endregion
 
         /// <summary>
