@@ -43,5 +43,13 @@ namespace TouchPanel.Tests
             registry.DeleteRegValue(path);
             Assert.Equal(string.Empty, registry.GetRegValue(path));
         }
+
+        [Fact]
+        public void MissingKeysAndValues()
+        {
+            var registry = new SystemRegistry();
+            registry.DeleteRegValue(@"HKCU\TorritixTestMissingVal");
+            Assert.Throws<System.SystemException>(() => registry.GetRegValueType(@"HKCU\Software\TorritixTest\Missing\Val"));
+        }
     }
 }

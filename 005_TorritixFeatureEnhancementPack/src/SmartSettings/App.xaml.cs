@@ -347,15 +347,15 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings
 
         /// <summary>
         /// Get the TimeSpan amount since last system startup; Environment.TickCount wraps around after
-        /// exceeding Int32.MaxValue
+        /// exceeding UInt32.MaxValue
         /// </summary>
         public static TimeSpan TimeSinceSystemStartup
         {
             get
             {
-                // TickCount is a 32-bit millisecond count, so after about 24.9 days of uptime this
-                // value turns negative.
-                return TimeSpan.FromMilliseconds(Environment.TickCount);
+                // TickCount is a 32-bit millisecond count; read as unsigned it stays right for
+                // about 49.7 days of uptime instead of turning negative after 24.9.
+                return TimeSpan.FromMilliseconds((uint)Environment.TickCount);
             }
         }
 
@@ -613,7 +613,7 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings
             {
                 reg.SetRegValue(path, value, Microsoft.Win32.RegistryValueKind.String);
             }
-            else if (typeof(T) == typeof(int) || typeof(T) == typeof(double))
+            else if (typeof(T) == typeof(int))
             {
                 reg.SetRegValue(path, value, Microsoft.Win32.RegistryValueKind.DWord);
             }

@@ -117,7 +117,7 @@ namespace Torritix.FeatureEnhancementPack.Common
             {
                 // CreateSubKey opens the key when it already exists, so repeated calls do not
                 // fail.
-                registryRoot.CreateSubKey(regLoc.key);
+                using (registryRoot.CreateSubKey(regLoc.key)) { }
             }
         }
 
@@ -155,7 +155,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 // then deleted straight from the hive root.
                 if (regLoc.key == null)
                 {
-                    registryRoot.DeleteValue(regLoc.value);
+                    registryRoot.DeleteValue(regLoc.value, false);
                 }
                 else
                 {
@@ -192,7 +192,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 }
                 else
                 {
-                    using (var subkey = registryRoot.OpenSubKey(regLoc.key, true))
+                    using (var subkey = registryRoot.OpenSubKey(regLoc.key, false))
                     {
                         // Unlike the value getters, a missing key here raises an exception instead
                         // of returning an empty list.
@@ -223,7 +223,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 }
                 else
                 {
-                    using (RegistryKey subkey = registryRoot.OpenSubKey(regLoc.key, true))
+                    using (RegistryKey subkey = registryRoot.OpenSubKey(regLoc.key, false))
                     {
                         if (subkey == null)
                             throw new System.SystemException("Registry Key Path Invalid");
@@ -251,8 +251,11 @@ namespace Torritix.FeatureEnhancementPack.Common
                 }
                 else
                 {
-                    using (RegistryKey subkey = registryRoot.OpenSubKey(regLoc.key, true))
+                    using (RegistryKey subkey = registryRoot.OpenSubKey(regLoc.key, false))
                     {
+                        if (subkey == null)
+                            throw new System.SystemException("Registry Key Path Invalid");
+
                         return subkey.GetValueKind(regLoc.value);
                     }
                 }
@@ -406,7 +409,7 @@ namespace Torritix.FeatureEnhancementPack.Common
         {
             // Matching is case-insensitive, so "hklm", "HKLM" and "HKEY_LOCAL_MACHINE" all resolve
             // to the same hive.
-            var hive = name.ToUpper();
+            var hive = name.ToUpperInvariant();
 
             switch (hive)
             {

@@ -283,9 +283,9 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel
         {
             get
             {
-                // TickCount is a signed 32-bit millisecond count, so after about 24.9 days of
-                // uptime this turns negative.
-                return TimeSpan.FromMilliseconds((double)Environment.TickCount);
+                // TickCount is a signed 32-bit millisecond count; read as unsigned it stays right
+                // for about 49.7 days of uptime instead of turning negative after 24.9.
+                return TimeSpan.FromMilliseconds((double)(uint)Environment.TickCount);
             }
         }
 
@@ -467,7 +467,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel
             {
                 registry.SetRegValue(location, value, RegistryValueKind.String);
             }
-            else if (typeof(T) == typeof(int) || typeof(T) == typeof(double))
+            else if (typeof(T) == typeof(int))
             {
                 registry.SetRegValue(location, value, RegistryValueKind.DWord);
             }
