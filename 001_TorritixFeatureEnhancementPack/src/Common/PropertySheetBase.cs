@@ -130,6 +130,12 @@ namespace Torritix.FeatureEnhancementPack.Common
         [DllImport("comctl32.dll", EntryPoint = "CreatePropertySheetPageW")]
         private static extern IntPtr CreatePropertySheetPage_(ref PROPSHEETPAGE psp);
 
+        [DllImport("comctl32.dll")]
+        private static extern bool DestroyPropertySheetPage(IntPtr hPage);
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         [DllImport("ole32", SetLastError = true)]
         private static extern void ReleaseStgMedium(ref STGMEDIUM pmedium);
 
@@ -374,10 +380,14 @@ namespace Torritix.FeatureEnhancementPack.Common
                 if (!ret)
                 {
                     TryWriteLogText("Add property sheet page result returned failed", EventLogEntryType.Error);
+                    // A page the shell did not take is destroyed here; that sends PSPCB.RELEASE.
+                    DestroyPropertySheetPage(hPage);
                 }
-                // Runs whether or not lpfnAddPage accepted the page. The shell always gets S_OK;
-                // failures only reach the event log.
-                KeepAlive();
+                else
+                {
+                    // The shell always gets S_OK; failures only reach the event log.
+                    KeepAlive();
+                }
             }
             catch (Exception ex)
             {
@@ -940,6 +950,11 @@ namespace Torritix.FeatureEnhancementPack.Common
             {
                 Marshal.FreeHGlobal(_dlgTemplate);
                 _dlgTemplate = IntPtr.Zero;
+            }
+            if (_psp.hIcon != IntPtr.Zero)
+            {
+                DestroyIcon(_psp.hIcon);
+                _psp.hIcon = IntPtr.Zero;
             }
 
             base.Dispose(disposing);
