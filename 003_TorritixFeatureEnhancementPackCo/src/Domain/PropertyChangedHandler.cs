@@ -45,7 +45,7 @@ public class PropertyChangedHandler<TSource> where TSource : INotifyPropertyChan
 		// A null or empty PropertyName means that every property changed, so every handler runs.
 		if (string.IsNullOrEmpty(e.PropertyName))
 		{
-			foreach (Action<TSource> handler in new List<Action<TSource>>(_handlers.Values))
+			foreach (Action<TSource> handler in _handlers.Values)
 				handler((TSource)sender);
 			return;
 		}
