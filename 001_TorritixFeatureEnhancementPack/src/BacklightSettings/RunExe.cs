@@ -110,9 +110,9 @@ namespace Torritix.FeatureEnhancementPack.BacklightSettings
                         AutomationElement tabElement = TryGetElement(mainWindow, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab), TreeScope.Children);
                         // The tab is matched by the localized Backlight string, so the page title
                         // has to come from the same resource.
-                        AutomationElement hardwareTab = TryGetElement(tabElement, new PropertyCondition(AutomationElement.NameProperty, Properties.Resources.Backlight), TreeScope.Children);
+                        AutomationElement backlightTab = TryGetElement(tabElement, new PropertyCondition(AutomationElement.NameProperty, Properties.Resources.Backlight), TreeScope.Children);
 
-                        SelectionItemPattern pattern = (SelectionItemPattern)hardwareTab.GetCurrentPattern(SelectionItemPattern.Pattern);
+                        SelectionItemPattern pattern = (SelectionItemPattern)backlightTab.GetCurrentPattern(SelectionItemPattern.Pattern);
                         pattern.Select();
                     }
                     catch (Exception ex)
