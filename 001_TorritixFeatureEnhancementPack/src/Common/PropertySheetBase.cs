@@ -789,7 +789,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 }
                 myEventLog = new EventLog();
                 myEventLog.Source = sEventLogSource;
-                string shellheadled = string.Empty;
+                string title = string.Empty;
                 string registerUnder = string.Empty;
                 if (string.IsNullOrEmpty(type.GUID.ToString()))
                 {
@@ -798,7 +798,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                 foreach (object attObj in memberInfo.GetCustomAttributes(typeof(PropertySheetTitleAttribute), true))
                 {
                     PropertySheetTitleAttribute att = (PropertySheetTitleAttribute)attObj;
-                    shellheadled = att.Title;
+                    title = att.Title;
                     break;
                 }
                 ResourceManager language = new ResourceManager(type.Namespace + ".Properties.Resources", type.Assembly);
@@ -807,11 +807,11 @@ namespace Torritix.FeatureEnhancementPack.Common
                 foreach (object attObj in memberInfo.GetCustomAttributes(typeof(PropertySheetTitleResourceAttribute), true))
                 {
                     PropertySheetTitleResourceAttribute att = (PropertySheetTitleResourceAttribute)attObj;
-                    try { shellheadled = language.GetString(att.Name) ?? shellheadled; }
+                    try { title = language.GetString(att.Name) ?? title; }
                     catch (MissingManifestResourceException) { }
                     break;
                 }
-                if (string.IsNullOrEmpty(shellheadled))
+                if (string.IsNullOrEmpty(title))
                 {
                     throw new ArgumentException("Missing 'PropertySheetTitleResourceAttribute' Attribute definition on " + sEventLogSource);
                 }
