@@ -834,11 +834,11 @@ namespace Torritix.FeatureEnhancementPack.Common
                 {
                     sysreg.CreateRegKey(regKeyPath);
                 }
-                string assemblyPath = "{" + type.GUID.ToString().ToUpper() + "}";
+                string classGuid = "{" + type.GUID.ToString().ToUpper() + "}";
                 sysreg.SetRegValue(
                              regKeyPath,
                              string.Empty,
-                             assemblyPath,
+                             classGuid,
                              RegistryValueKind.String);
                 myEventLog.WriteEntry(
                   "Installation of " + sEventLogSource + " succeeded",
