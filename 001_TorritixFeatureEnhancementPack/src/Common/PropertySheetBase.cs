@@ -325,13 +325,13 @@ namespace Torritix.FeatureEnhancementPack.Common
             try
             {
                 // 1. Attempt to find a resource in the control's namespace, with "Properties.Resources" appended.
-                ResourceManager language = new ResourceManager(this.GetType().Namespace + ".Properties.Resources", this.GetType().Assembly);
+                ResourceManager resources = new ResourceManager(this.GetType().Namespace + ".Properties.Resources", this.GetType().Assembly);
 
                 // 2. Retrieve the title resource attribute value if one is defined.
                 foreach (object attObj in memberInfo.GetCustomAttributes(typeof(PropertySheetTitleResourceAttribute), true))
                 {
                     PropertySheetTitleResourceAttribute att2 = (PropertySheetTitleResourceAttribute)attObj;
-                    _title = language.GetString(att2.Name);
+                    _title = resources.GetString(att2.Name);
                     break;
                 }
             }
@@ -801,13 +801,13 @@ namespace Torritix.FeatureEnhancementPack.Common
                     title = att.Title;
                     break;
                 }
-                ResourceManager language = new ResourceManager(type.Namespace + ".Properties.Resources", type.Assembly);
+                ResourceManager resources = new ResourceManager(type.Namespace + ".Properties.Resources", type.Assembly);
                 // A resource title that is found overrides a literal title here too. Registration
                 // fails when neither yields a non-empty string.
                 foreach (object attObj in memberInfo.GetCustomAttributes(typeof(PropertySheetTitleResourceAttribute), true))
                 {
                     PropertySheetTitleResourceAttribute att = (PropertySheetTitleResourceAttribute)attObj;
-                    try { title = language.GetString(att.Name) ?? title; }
+                    try { title = resources.GetString(att.Name) ?? title; }
                     catch (MissingManifestResourceException) { }
                     break;
                 }
