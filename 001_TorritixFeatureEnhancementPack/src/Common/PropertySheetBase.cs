@@ -540,7 +540,7 @@ namespace Torritix.FeatureEnhancementPack.Common
                     // where the sheet frame reads it. Nothing is written for unhandled
                     // notifications.
                     if (OnNotify(wParam, lParam, out result))
-                        SetWindowLong(_hWin32Dlg, 0, result);
+                        SetWindowLong(_hWin32Dlg, (int)DWL.MSGRESULT, result);
                     break;
 
                 // lParam packs the client width in the low word and the height in the high word.
@@ -618,31 +618,31 @@ namespace Torritix.FeatureEnhancementPack.Common
                     // Handled with a result of 0 and no event raised.
                     return true;
 
-                // Tracks the state of key 16 across messages 256 and 257. Only key 9 with message
-                // 256 moves focus through ProcessTabKey, reversed while the tracked key is down.
-                // That case reports result 3; all other keys report 0.
+                // Tracks the state of Shift across WM.KEYDOWN and WM.KEYUP. Only Tab with
+                // WM.KEYDOWN moves focus through ProcessTabKey, reversed while Shift is down.
+                // That case reports PSNRET.MESSAGEHANDLED; all other keys report 0.
                 case PSN.TRANSLATEACCELERATOR:
                     PSHNOTIFY pshnotify = (PSHNOTIFY)Marshal.PtrToStructure(lParam, typeof(PSHNOTIFY));
                     MSG winMessage = (MSG)Marshal.PtrToStructure(pshnotify.lParam, typeof(MSG));
                     pResult = 0;
-                    if ((int)winMessage.wParam == 16)
+                    if ((int)winMessage.wParam == (int)Keys.ShiftKey)
                     {
-                        if (winMessage.message == 256)
+                        if (winMessage.message == (uint)WM.KEYDOWN)
                         {
                             _shift = true;
                         }
-                        else if (winMessage.message == 257)
+                        else if (winMessage.message == (uint)WM.KEYUP)
                         {
                             _shift = false;
                         }
                     }
-                    if ((int)winMessage.wParam != 9 || winMessage.message != 256)
+                    if ((int)winMessage.wParam != (int)Keys.Tab || winMessage.message != (uint)WM.KEYDOWN)
                     {
                         return true;
                     }
                            
                     ProcessTabKey(!_shift);
-                    pResult = 3;
+                    pResult = (int)PSNRET.MESSAGEHANDLED;
                     return true;
             }
             return false;
