@@ -3,10 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-
-using System.Windows.Media.Animation;
-using System.Windows.Controls;
-using System.Windows;
 using System.Windows.Threading;
 using Torritix.FeatureEnhancementPack.Common.Framework.Utility.TransitionPresenter;
 using Torritix.FeatureEnhancementPack.Common.Framework.Utility;
