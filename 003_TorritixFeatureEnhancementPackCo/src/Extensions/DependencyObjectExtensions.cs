@@ -53,7 +53,7 @@ public static class DependencyObjectExtensions
 
 			T returnObj = FindChildOrSelf<T>(child);
 		
-			if (returnObj != (T)default(T))
+			if (returnObj != default(T))
 				return returnObj;
 		}
 		return default(T);
