@@ -170,15 +170,15 @@ namespace Torritix.FeatureEnhancementPack.Common.Framework.Controls
             Storyboard sb = this.FindResource("slideSelection") as Storyboard;
 
             //Attach the current offset and the distance needed to move to the storyboard.
-            DoubleAnimation doubleAnimation = sb.Children[0] as DoubleAnimation;
+            DoubleAnimation positionAnimation = sb.Children[0] as DoubleAnimation;
             // The first animation's target is the running X position plus the horizontal distance
             // between the old and new buttons; moving from X 0 to a button 120 units to the right
             // sets To to 120.
-            doubleAnimation.To = currentSelectionX + adjustedScrollOffset;
-            DoubleAnimation doubleAnimation1 = sb.Children[1] as DoubleAnimation;
+            positionAnimation.To = currentSelectionX + adjustedScrollOffset;
+            DoubleAnimation widthAnimation = sb.Children[1] as DoubleAnimation;
             // The second animation's target is the new button's rendered width, so the bar takes
             // the width of the button it lands under.
-            doubleAnimation1.To = button.ActualWidth;
+            widthAnimation.To = button.ActualWidth;
 
             // The X position is kept as a running total so the next move is measured from where
             // the bar was sent, not from the panel origin.
