@@ -481,13 +481,13 @@ namespace Torritix.FeatureEnhancementPack.SmartSettings
                     // X8 prints the two's-complement form, so ComCreateFailure (-1610608640)
                     // appears as 0xA0001000.
                     msg.AppendFormat("HRESULT: 0x{0:X8} ({1}){2}"
-                        , (exception as System.Runtime.InteropServices.COMException).ErrorCode
+                        , hresult
                         , hval, Environment.NewLine);
                 }
                 else
                 {
                     msg.AppendFormat("HRESULT: 0x{0:X8}{1}"
-                        , (exception as System.Runtime.InteropServices.COMException).ErrorCode, Environment.NewLine);
+                        , hresult, Environment.NewLine);
                 }
             }
 
