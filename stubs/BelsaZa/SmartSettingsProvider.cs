@@ -16,7 +16,7 @@ namespace BelsaZa
         public ModeInfo GetMode(SettingTypeCodes settingType)
         {
             if (settingType < SettingTypeCodes.OutdoorMode || settingType > SettingTypeCodes.AirplaneMode)
-                throw new COMException("Mode not available: " + settingType, unchecked((int)0xA0001001));
+                throw new COMException("Mode not available: " + settingType, (int)SmartSettingErrorCodes.OperationNotAvailable);
 
             return new ModeInfo(settingType);
         }
