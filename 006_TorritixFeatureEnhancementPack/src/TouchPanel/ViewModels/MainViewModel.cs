@@ -759,7 +759,6 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
 
             // Query the features...
             TouchPanelFeatures features = TouchPanelFeatures.TouchNoSupport;
-			Exception error;
             try
             {
                 // If this throws, shutdown is requested but the constructor keeps going with
@@ -768,8 +767,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
             }
             catch (Exception exc)
             {
-                error = exc;
-				App.ProcessError(error, "MVM-2", "Query supported touch/tablet features");
+				App.ProcessError(exc, "MVM-2", "Query supported touch/tablet features");
                 App.ShowWindowAlert("localMsgFatalApplicationError", MessageBoxImage.Exclamation);
                 Application.Current.Shutdown();
             }
@@ -799,8 +797,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                 }
                 catch (Exception exc)
                 {
-                    error = exc;
-					App.ProcessError(error, "MVM-3", String.Format("Setup {0} Option(s)", TouchPanelFeatures.TouchInputMode));
+					App.ProcessError(exc, "MVM-3", String.Format("Setup {0} Option(s)", TouchPanelFeatures.TouchInputMode));
                     // A failure partway through the list discards the items already added, so the
                     // flyout is never shown with only some of the options.
                     this.InputSelections.Clear();
@@ -816,8 +813,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                     }
                     catch (Exception exc)
                     {
-                        error = exc;
-						App.ProcessError(error, "MVM-4", String.Format("Query {0} Value", TouchPanelFeatures.TouchInputMode));
+						App.ProcessError(exc, "MVM-4", String.Format("Query {0} Value", TouchPanelFeatures.TouchInputMode));
                     }
                     if (setting != null)
                     {
@@ -881,8 +877,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                 }
                 catch (Exception exc)
                 {
-                    error = exc;
-					App.ProcessError(error, "MVM-5", String.Format("Setup {0} Option(s)", TouchPanelFeatures.TouchOrientationMode));
+					App.ProcessError(exc, "MVM-5", String.Format("Setup {0} Option(s)", TouchPanelFeatures.TouchOrientationMode));
                     this.OrientationSelections.Clear();
                 }
 
@@ -896,8 +891,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                     }
                     catch (Exception exc)
                     {
-                        error = exc;
-						App.ProcessError(error, "MVM-6", String.Format("Query {0} Value", TouchPanelFeatures.TouchOrientationMode));
+						App.ProcessError(exc, "MVM-6", String.Format("Query {0} Value", TouchPanelFeatures.TouchOrientationMode));
                     }
                     if (setting != null)
                     {
@@ -959,8 +953,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                 }
                 catch (Exception exc)
                 {
-                    error = exc;
-					App.ProcessError(error, "MVM-7", String.Format("Setup {0}", TouchPanelFeatures.TouchPowerCommands));
+					App.ProcessError(exc, "MVM-7", String.Format("Setup {0}", TouchPanelFeatures.TouchPowerCommands));
                     this.PowerCommands.Clear();
                 }
 
@@ -1008,8 +1001,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                 }
                 catch (Exception exc)
                 {
-                    error = exc;
-					App.ProcessError(error, "MVM-8", String.Format("Setup {0} Value", TouchPanelFeatures.TouchDisplayBrightness));
+					App.ProcessError(exc, "MVM-8", String.Format("Setup {0} Value", TouchPanelFeatures.TouchDisplayBrightness));
                     this.IsBrightnessFlyoutAvailable = false;
                 }
             }
@@ -1050,8 +1042,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                 }
                 catch (Exception exc)
                 {
-                    error = exc;
-					App.ProcessError(error, "MVM-9", String.Format("Setup {0}{1} Value", TouchPanelFeatures.TouchSystemVolume, id));
+					App.ProcessError(exc, "MVM-9", String.Format("Setup {0}{1} Value", TouchPanelFeatures.TouchSystemVolume, id));
                     this.IsVolumeFlyoutAvailable = false;
                 }
             }
@@ -1115,8 +1106,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                 }
                 catch (Exception exc)
                 {
-                    error = exc;
-					App.ProcessError(error, "MVM-10", String.Format("Setup {0} Option(s)", TouchPanelFeatures.TouchWirelessSettings));
+					App.ProcessError(exc, "MVM-10", String.Format("Setup {0} Option(s)", TouchPanelFeatures.TouchWirelessSettings));
                 }
 
                 // Either airplane mode or Wi-Fi alone is enough to offer the network flyout.
@@ -1186,8 +1176,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                 }
                 catch (Exception exc)
                 {
-                    error = exc;
-					App.ProcessError(error, "MVM-11", String.Format("Setup {0} Option(s)", TouchPanelFeatures.TouchGeneralSettings));
+					App.ProcessError(exc, "MVM-11", String.Format("Setup {0} Option(s)", TouchPanelFeatures.TouchGeneralSettings));
                 }
 
                 // Any one of the three general settings is enough to offer the settings flyout.
