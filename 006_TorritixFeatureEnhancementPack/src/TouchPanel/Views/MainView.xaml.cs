@@ -99,12 +99,9 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.Views
       SetDockingLocation(App.ReadUISetting("DockPosition", DockLocation.Left, false));
 
       // hook up registry monitor
-      var hive = REG_AUTOEXIT_HIVE;
-      var keypath = REG_AUTOEXIT_KEYPATH;
-      var valuename = REG_AUTOEXIT_VALUENAME;
       try {
         // WQL string literals need doubled backslashes in the key path.
-        var query = $"SELECT * FROM RegistryValueChangeEvent WHERE Hive='{hive}' AND KeyPath='{keypath.Replace("\\", "\\\\")}' AND ValueName='{valuename}'";
+        var query = $"SELECT * FROM RegistryValueChangeEvent WHERE Hive='{REG_AUTOEXIT_HIVE}' AND KeyPath='{REG_AUTOEXIT_KEYPATH.Replace("\\", "\\\\")}' AND ValueName='{REG_AUTOEXIT_VALUENAME}'";
         var wmiQuery = new WqlEventQuery(query);
         _autoExitWatcher = new ManagementEventWatcher(wmiQuery);
         _autoExitWatcher.EventArrived += OnAutoExit;
