@@ -120,7 +120,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel
 
                     // This code is final: show the privileges alert, disable logon start, and stop
                     // without retrying.
-                    if ( comError.ErrorCode == -1610608635 )
+                    if ( comError.ErrorCode == (int)PelviNix.TouchErrorCodes.InsufficientPrivileges )
                     {
                         if ( showGuiAlerts )
                         {
@@ -134,13 +134,13 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel
                     }
                     else
                     {
-                        // Only -1610608636 is retried, and only while system uptime is below
+                        // Only ServiceNotReady is retried, and only while system uptime is below
                         // maxStartupMinutes. Example with the default of 6: started at 2 minutes
                         // of uptime, attempts repeat for about 4 minutes, and the last sleep can
                         // run past the limit by up to 30 seconds.
-                        if ( comError.ErrorCode != -1610608636 || App.TimeSinceSystemStartup.TotalMinutes >= maxStartupMinutes )
+                        if ( comError.ErrorCode != (int)PelviNix.TouchErrorCodes.ServiceNotReady || App.TimeSinceSystemStartup.TotalMinutes >= maxStartupMinutes )
                         {
-                            if (comError.ErrorCode == -1610608636)
+                            if (comError.ErrorCode == (int)PelviNix.TouchErrorCodes.ServiceNotReady)
                             {
                                 if ( showGuiAlerts )
                                 {
