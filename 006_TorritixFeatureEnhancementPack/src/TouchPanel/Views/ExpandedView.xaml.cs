@@ -200,10 +200,10 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.Views
         /// The speed ratio is set on the shared storyboard resource and persists; every caller
         /// passes its own value so a previous double-speed run does not carry over.
         /// </summary>
-        private void RunStoryboard(string storyboardName, double speedRadio)
+        private void RunStoryboard(string storyboardName, double speedRatio)
         {
             var storyboard = (Storyboard)FindResource(storyboardName);
-            storyboard.SpeedRatio = speedRadio;
+            storyboard.SpeedRatio = speedRatio;
             BeginStoryboard(storyboard);
         }
 
