@@ -15,8 +15,8 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.Views.Flyouts {
 		/// must be a MainViewModel, or the cast throws.
 		/// </summary>
 		private void OnShutdown( object sender, RoutedEventArgs e ) {
-			var item = sender as Button;
-			if ( item != null ) ((ViewModels.MainViewModel)this.DataContext).ExecutePowerCommand( item.Tag as Common.Framework.Domain.SelectionItem<PelviNix.PowerCommandOption> );
+			var button = sender as Button;
+			if ( button != null ) ((ViewModels.MainViewModel)this.DataContext).ExecutePowerCommand( button.Tag as Common.Framework.Domain.SelectionItem<PelviNix.PowerCommandOption> );
 		}
 	}
 }
