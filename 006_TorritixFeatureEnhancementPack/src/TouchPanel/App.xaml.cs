@@ -146,20 +146,20 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel
                 language = ReadUISetting<string>(@"HKLM\Software\Torritix\FeatureEnhancementPack\Language", string.Empty, true);
             }
 
-            string twoLevelCode = string.Empty;
+            string twoLetterCode = string.Empty;
 
             if (string.IsNullOrEmpty(language))
             {
-                twoLevelCode = System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
+                twoLetterCode = System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
             }
             else
             {
-                twoLevelCode = language;
+                twoLetterCode = language;
                 // "de-AT" gives "de".
-                if (twoLevelCode.Contains('-')) twoLevelCode = twoLevelCode.Split('-')[0];
+                if (twoLetterCode.Contains('-')) twoLetterCode = twoLetterCode.Split('-')[0];
             }
 
-            TryLoadLocalization(twoLevelCode);
+            TryLoadLocalization(twoLetterCode);
 
             string ietfLanguageTag = language;
             if (string.IsNullOrEmpty(ietfLanguageTag))
