@@ -285,7 +285,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel
             {
                 // TickCount is a signed 32-bit millisecond count; read as unsigned it stays right
                 // for about 49.7 days of uptime instead of turning negative after 24.9.
-                return TimeSpan.FromMilliseconds((double)(uint)Environment.TickCount);
+                return TimeSpan.FromMilliseconds((uint)Environment.TickCount);
             }
         }
 
