@@ -718,8 +718,8 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                 // Converts a 0..100 percent to the 0..31 scale, e.g. 100 gives 31 and 10 gives
                 // Round(3.1) = 3. Input above 100 is not clamped here; the constructor clamps the
                 // driver value before it is assigned.
-                short percent = (short)Math.Round(((decimal)value / 100) * MAX_BRIGHTNESS_VALUE);
-                this.BrightnessValue = percent;
+                short step = (short)Math.Round(((decimal)value / 100) * MAX_BRIGHTNESS_VALUE);
+                this.BrightnessValue = step;
             }
         }
 
@@ -739,8 +739,8 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                 // Percent to the 0..22 scale, e.g. 50 gives 11 and 33 gives Round(7.26) = 7.
                 // Assigning this raises VolumeValue changed, which after construction writes back
                 // to the driver and beeps.
-                short percent = (short)Math.Round(((decimal)value / 100) * MAX_VOLUME_VALUE);
-                this.VolumeValue = percent;
+                short step = (short)Math.Round(((decimal)value / 100) * MAX_VOLUME_VALUE);
+                this.VolumeValue = step;
             }
         }
         #endregion
