@@ -1434,7 +1434,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
         {
             // The value is copied once so the action and the error text agree even if the property
             // changes meanwhile.
-            var working = this.IsAirplaneModeOn;
+            var airplaneModeOn = this.IsAirplaneModeOn;
             try
             {
                 // Get AirplaneMode and Wireless Settings
@@ -1461,11 +1461,11 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
                         {
                             // With SmartSettings installed the driver setting is not touched at
                             // all.
-                            SmartSettingsApplication.AirplaneModeValue = working;
+                            SmartSettingsApplication.AirplaneModeValue = airplaneModeOn;
                         }
                         else
                         {
-                            if (working) airplaneMode.TurnOn();
+                            if (airplaneModeOn) airplaneMode.TurnOn();
                             else airplaneMode.TurnOff();
                         }
 
@@ -1483,7 +1483,7 @@ namespace Torritix.FeatureEnhancementPack.TouchPanel.ViewModels
             }
             catch (Exception exc)
             {
-				App.ProcessError(exc, "MVM-19", String.Format("{0} {1}", (working) ? "TurnOn" : "TurnOff", OtherSettingTypeCodes.AirplaneMode));
+				App.ProcessError(exc, "MVM-19", String.Format("{0} {1}", (airplaneModeOn) ? "TurnOn" : "TurnOff", OtherSettingTypeCodes.AirplaneMode));
             }
         }
 
