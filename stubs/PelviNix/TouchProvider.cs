@@ -1,5 +1,5 @@
 // Stand-in for the touch/tablet driver's COM library (PelviNix: TouchProvider and its option and setting types).
-// Only the members that Touch Panel calls; the enums are the first commit's src/PelviNix/TouchExtLib.cs. See README "Stand-ins".
+// Only the members that Touch Panel calls; the enums are in Touch Panel's src/PelviNix/TouchExtLib.cs. See README "Stand-ins".
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
