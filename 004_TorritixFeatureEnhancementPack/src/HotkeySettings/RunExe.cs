@@ -102,15 +102,15 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
                         // Each lookup waits up to about 50 tries of 123 ms, roughly 6 seconds,
                         // because the window and its tabs appear some time after the process
                         // starts.
-                        AutomationElement mouseCtrlPanel = TryGetElement(rootElement, new PropertyCondition(AutomationElement.ProcessIdProperty, procId), TreeScope.Children);
-                        AutomationElement tabs = TryGetElement(mouseCtrlPanel, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab), TreeScope.Children);
+                        AutomationElement keyboardCtrlPanel = TryGetElement(rootElement, new PropertyCondition(AutomationElement.ProcessIdProperty, procId), TreeScope.Children);
+                        AutomationElement tabs = TryGetElement(keyboardCtrlPanel, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab), TreeScope.Children);
                         // The tab is matched by its display name from resources, so the resource
                         // text has to equal the tab caption exactly.
-                        var haspound = TryGetElement(tabs, new PropertyCondition(AutomationElement.NameProperty, Properties.Resources.Hotkeys), TreeScope.Children);
+                        var hotkeysTab = TryGetElement(tabs, new PropertyCondition(AutomationElement.NameProperty, Properties.Resources.Hotkeys), TreeScope.Children);
                         
                         // If any lookup timed out, a null element throws here; the catch below
                         // only traces it, so the panel stays open on its default tab.
-                        SelectionItemPattern pattern = (SelectionItemPattern)haspound.GetCurrentPattern(SelectionItemPattern.Pattern);
+                        SelectionItemPattern pattern = (SelectionItemPattern)hotkeysTab.GetCurrentPattern(SelectionItemPattern.Pattern);
                         pattern.Select();
                     }
                     catch (Exception ex)
