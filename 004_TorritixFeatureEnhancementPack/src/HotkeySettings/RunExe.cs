@@ -133,13 +133,13 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
             PropertyCondition condition,
             TreeScope scope)
         {
-            AutomationElement checkbox = null;
+            AutomationElement element = null;
             int retrycount = 0;
             do
             {
                 try
                 {
-                    checkbox = parent.FindFirst(scope, condition);
+                    element = parent.FindFirst(scope, condition);
                 }
                 catch (Exception)
                 {
@@ -147,8 +147,8 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
                 retrycount++;
                 Thread.Sleep(123);
             }
-            while (checkbox == null && retrycount < 50);
-            return checkbox;
+            while (element == null && retrycount < 50);
+            return element;
         }
 
         private static void SelfRegister()
