@@ -66,18 +66,18 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
             }
             else
             {
-                double fontSizek;
+                double fontSize;
                 // Names such as "F10" shrink to size / 3.5 so two or three characters fit. A
                 // single "F" stays at size / 3.
                 if (hotkey.Key.StartsWith("F", StringComparison.OrdinalIgnoreCase) && (hotkey.Key.Length >= 2))
                 {
-                    fontSizek = size / 3.5;
+                    fontSize = size / 3.5;
                 }
                 else
                 {
-                    fontSizek = size / 3;
+                    fontSize = size / 3;
                 }
-                icon.textKey.FontSize = fontSizek;
+                icon.textKey.FontSize = fontSize;
                 icon.textKey.Foreground = Brushes.Black;
             }
         }
