@@ -50,15 +50,13 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
                     case KeySpecial.Fn:
                         {
                             // The Fn key is drawn in blue so it stands out from the other keys.
-                            double fontSizeFn = size / 3;
-                            icon.textKey.FontSize = fontSizeFn;
+                            icon.textKey.FontSize = size / 3;
                             icon.textKey.Foreground = Brushes.Blue;
                         }
                         break;
                     default:
                         {
-                            double fontSizeSpecial = size / 2;
-                            icon.textKey.FontSize = fontSizeSpecial;
+                            icon.textKey.FontSize = size / 2;
                             icon.textKey.Foreground = Brushes.Black;
                         }
                         break;
