@@ -30,12 +30,11 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
             // ActionData is not set, so it keeps its empty default.
-            Hotkey newKey = new Hotkey()
+            return new Hotkey()
             {
                 Key = this.Value,
                 ActionText = this.Action
             };
-            return newKey;
         }
     }
 }

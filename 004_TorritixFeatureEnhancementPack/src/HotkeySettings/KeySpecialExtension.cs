@@ -32,12 +32,11 @@ namespace Torritix.FeatureEnhancementPack.HotkeySettings
         {
             // Setting Special fires the change callback, which fills in Key. ActionData stays
             // empty.
-            Hotkey newKey = new HotkeySpecial()
+            return new HotkeySpecial()
             {
                 Special = this.Value,
                 ActionText = this.Action
             };
-            return newKey;
         }
     }
 }
