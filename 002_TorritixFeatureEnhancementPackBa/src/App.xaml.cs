@@ -505,7 +505,7 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation
             SystemRegistry sr = new SystemRegistry();
             // Uses the same path scheme as ReadSetting without pathFullSpec, so saved values are
             // read back by the same name.
-            string path = @REG_SETTING_PATH + ExeName + @"\" + name;
+            string path = REG_SETTING_PATH + ExeName + @"\" + name;
             if (typeof(T) == typeof(string))
             {
                 sr.SetRegValue(path, value, Microsoft.Win32.RegistryValueKind.String);
