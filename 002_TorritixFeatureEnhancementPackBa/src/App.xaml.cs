@@ -382,11 +382,11 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation
                     string name = Enum.GetName(typeof(DFEP_COM_ERRORS_ENUM), code);
                     // Formatted as eight hex digits, e.g. ErrorCode -2147467259 prints as
                     // 0x80004005.
-                    msg.AppendFormat("HRESULT: 0x{0:X8} ({1}){2}", ((System.Runtime.InteropServices.COMException)exception).ErrorCode, name, System.Environment.NewLine);
+                    msg.AppendFormat("HRESULT: 0x{0:X8} ({1}){2}", code, name, System.Environment.NewLine);
                 }
                 else
                 {
-                    msg.AppendFormat("HRESULT: 0x{0:X8}{1}", ((System.Runtime.InteropServices.COMException)exception).ErrorCode, System.Environment.NewLine);
+                    msg.AppendFormat("HRESULT: 0x{0:X8}{1}", code, System.Environment.NewLine);
                 }
             }
 
