@@ -565,10 +565,10 @@ namespace Torritix.FeatureEnhancementPack.BatteryInformation
             //special handling of COM HRESULT error codes as long as the error is an actual COM exception
             if (appErrorType == AppErrorType.StartupFatalError)
             {
-                System.Runtime.InteropServices.COMException me = error as System.Runtime.InteropServices.COMException;
-                if (me != null)
+                System.Runtime.InteropServices.COMException comError = error as System.Runtime.InteropServices.COMException;
+                if (comError != null)
                 {
-                    if (me.ErrorCode == -1610608635)
+                    if (comError.ErrorCode == -1610608635)
                     {
                         key = "localInsufficientPrivilegesApplicationError";
                     }
