@@ -246,8 +246,7 @@ namespace Torritix.FeatureEnhancementPack.Common
         private static bool IsInteger(string text)
         {
             int result;
-            bool test = int.TryParse(text, out result);
-            return test;
+            return int.TryParse(text, out result);
         }
         /// <summary>
         /// Removes the registry key and it's subkeys.
